@@ -511,9 +511,7 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(incrVal));
             }
-            // The argument checks run first, so bad input still throws ArgumentNullException
-            // before the NotImplementedException.
-            throw new NotImplementedException("未实现");
+            return CSRedisCoreHelper.IncrBy(key, -incrVal, dbNum);
         }
 
         /// <summary>
@@ -532,7 +530,7 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(incrVal));
             }
-            throw new NotImplementedException("未实现");
+            return CSRedisCoreHelper.IncrByAsync(key, -incrVal, dbNum);
         }
 
         #endregion

@@ -144,6 +144,15 @@ namespace BelteLin.Caching.CSRedisCore.Tests
         }
 
         [Fact]
+        public async Task Decr_CountsDown()
+        {
+            Assert.Equal(-1, _provider.Decr(_p + "n", 1, Db));
+            _provider.Set(_p + "n", "5", null, Db);
+            Assert.Equal(3, _provider.Decr(_p + "n", 2, Db));
+            Assert.Equal(1, await _provider.DecrByAsync(_p + "n", 2, Db));
+        }
+
+        [Fact]
         public async Task Expire_GivesKeyTimeout()
         {
             _provider.Set(_p + "a", "1", null, Db);
