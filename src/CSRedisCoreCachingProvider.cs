@@ -14,6 +14,11 @@ namespace BelteLin.Caching.CSRedisCore
     public class CSRedisCoreCachingProvider : IRedisCachingProvider
     {
         /// <summary>
+        /// 释放锁的脚本：锁仍属于本次调用时才删除
+        /// </summary>
+        private const string ReleaseLockScript = "if redis.call('get', KEYS[1]) == ARGV[1] then return redis.call('del', KEYS[1]) end return 0";
+
+        /// <summary>
         /// 驱动名称
         /// </summary>
         public string ProviderName { get; }
@@ -346,9 +351,15 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(values));
             }
-            // The expiration parameter is not passed to MSet, so bulk-set keys get no timeout from
-            // this method.
+            // MSet takes no expiry, so the expiration is set on each key after the write.
             CSRedisCoreHelper.MSet(dbNum, values);
+            if (expiration.HasValue)
+            {
+                foreach (var key in values.Keys)
+                {
+                    CSRedisCoreHelper.Expire(key, expiration.Value, dbNum);
+                }
+            }
         }
 
         /// <summary>  
@@ -362,6 +373,13 @@ namespace BelteLin.Caching.CSRedisCore
                 throw new ArgumentNullException(nameof(values));
             }
             await CSRedisCoreHelper.MSetAsync(dbNum, values);
+            if (expiration.HasValue)
+            {
+                foreach (var key in values.Keys)
+                {
+                    await CSRedisCoreHelper.ExpireAsync(key, expiration.Value, dbNum);
+                }
+            }
         }
 
         /// <summary>
@@ -373,8 +391,12 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(key));
             }
-            // SetNx returns false when the key already exists. The expiration argument is not
-            // applied here, so a key created this way has no timeout.
+            // SetNx returns false when the key already exists. With an expiration, SET NX sets the
+            // timeout in the same command.
+            if (expiration.HasValue)
+            {
+                return CSRedisCoreHelper.Set(key, value, expiration.Value, RedisExistence.Nx, dbNum);
+            }
             return CSRedisCoreHelper.SetNx(key, value, dbNum);
         }
 
@@ -386,6 +408,10 @@ namespace BelteLin.Caching.CSRedisCore
             if (key == null)
             {
                 throw new ArgumentNullException(nameof(key));
+            }
+            if (expiration.HasValue)
+            {
+                return await CSRedisCoreHelper.SetAsync(key, value, expiration.Value, RedisExistence.Nx, dbNum);
             }
             return await CSRedisCoreHelper.SetNxAsync(key, value, dbNum);
         }
@@ -1046,13 +1072,13 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(lockKey));
             }
-            // The lock is taken when INCRBY returns 1, meaning this caller was the first to create
-            // the key; any later caller gets 2, 3 and so on and falls through to notLockFunc.
-            // Callers that fail still leave their increment on the key, so the key only goes away
-            // when the holder deletes it or the expiry set below fires.
-            if (CSRedisCoreHelper.IncrBy(lockKey, 1) == 1)
+            // The lock is taken when SETNX creates the key with this caller's token; any later
+            // caller finds the key and falls through to notLockFunc. The key goes away when the
+            // holder deletes it or the expiry set below fires.
+            var token = Guid.NewGuid().ToString("N");
+            if (CSRedisCoreHelper.SetNx(lockKey, token))
             {
-                // The expiry is set in a separate command after the increment. If the process
+                // The expiry is set in a separate command after SETNX. If the process
                 // stops between the two calls, or expiration is null, the key has no timeout and
                 // every later TryLock on this name fails until something deletes it.
                 if (expiration.HasValue)
@@ -1069,14 +1095,14 @@ namespace BelteLin.Caching.CSRedisCore
                 }
                 finally
                 {
-                    // The release always deletes the key in database 0, whatever the caller's
-                    // other calls use. It deletes the key outright, so it also clears the
-                    // increments left by callers that failed while LockFunc was running.
-                    CSRedisCoreHelper.Del(0, lockKey);
+                    // The release deletes the key in database 0, whatever the caller's other calls
+                    // use, and only while it still holds this caller's token: once the expiry has
+                    // fired, the name may belong to another caller.
+                    CSRedisCoreHelper.Eval(ReleaseLockScript, lockKey, 0, token);
                 }
 
             }
-            // Runs only when the counter was already above zero, and the method then returns
+            // Runs only when the key already existed, and the method then returns
             // default(T). A caller cannot tell a failed lock from a LockFunc that returned
             // default.
             notLockFunc.Invoke();
@@ -1099,9 +1125,9 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(lockKey));
             }
-            // The first caller to create the key gets 1 from INCRBY and owns the lock. Other
-            // callers add to the counter and go to notLockFunc.
-            if (CSRedisCoreHelper.IncrBy(lockKey, 1) == 1)
+            // The first caller to create the key owns the lock. Other callers go to notLockFunc.
+            var token = Guid.NewGuid().ToString("N");
+            if (CSRedisCoreHelper.SetNx(lockKey, token))
             {
                 if (expiration.HasValue)
                 {
@@ -1117,7 +1143,7 @@ namespace BelteLin.Caching.CSRedisCore
                 }
                 finally
                 {
-                    CSRedisCoreHelper.Del(0, lockKey);
+                    CSRedisCoreHelper.Eval(ReleaseLockScript, lockKey, 0, token);
                 }
                 return;
             }
@@ -1140,9 +1166,10 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(lockKey));
             }
-            // The ownership test is the same as in the synchronous version: the call that raises
-            // the counter from 0 to 1 holds the lock.
-            if (await CSRedisCoreHelper.IncrByAsync(lockKey, 1) == 1)
+            // The ownership test is the same as in the synchronous version: the call that creates
+            // the key holds the lock.
+            var token = Guid.NewGuid().ToString("N");
+            if (await CSRedisCoreHelper.SetNxAsync(lockKey, token))
             {
                 if (expiration.HasValue)
                 {
@@ -1163,7 +1190,7 @@ namespace BelteLin.Caching.CSRedisCore
                 {
                     // The key is removed even when LockFunc throws. The exception still propagates
                     // after the delete finishes.
-                    await CSRedisCoreHelper.DelAsync(0, lockKey);
+                    await CSRedisCoreHelper.EvalAsync(ReleaseLockScript, lockKey, 0, token);
                 }
                 return result;
             }
@@ -1187,7 +1214,8 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(lockKey));
             }
-            if (await CSRedisCoreHelper.IncrByAsync(lockKey, 1) == 1)
+            var token = Guid.NewGuid().ToString("N");
+            if (await CSRedisCoreHelper.SetNxAsync(lockKey, token))
             {
                 if (expiration.HasValue)
                 {
@@ -1206,7 +1234,7 @@ namespace BelteLin.Caching.CSRedisCore
                 }
                 finally
                 {
-                    await CSRedisCoreHelper.DelAsync(0, lockKey);
+                    await CSRedisCoreHelper.EvalAsync(ReleaseLockScript, lockKey, 0, token);
                 }
 
                 return result;
@@ -1228,7 +1256,7 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(lockKey));
             }
-            // CSRedisCore's own lock is used here instead of the counter scheme above. A null
+            // CSRedisCore's own lock is used here instead of the SETNX scheme above. A null
             // result means the lock was already held, and then this method also returns null.
             var csLock = CSRedisCoreHelper.Lock(lockKey, expiration, autoDelay);
 

@@ -229,6 +229,22 @@ namespace BelteLin.Caching.CSRedisCore
         }
 
         /// <summary>
+        /// 执行Lua脚本，key为KEYS[1]，args为ARGV
+        /// </summary>
+        public static object Eval(string script, string key, int dbNum = 0, params object[] args)
+        {
+            return GetClient(dbNum).Eval(script, key, args);
+        }
+
+        /// <summary>
+        /// 异步执行Lua脚本，key为KEYS[1]，args为ARGV
+        /// </summary>
+        public static Task<object> EvalAsync(string script, string key, int dbNum = 0, params object[] args)
+        {
+            return GetClient(dbNum).EvalAsync(script, key, args);
+        }
+
+        /// <summary>
         /// 设置key的过期时间
         /// </summary>
         public static bool Expire(string key, TimeSpan expire, int dbNum = 0)

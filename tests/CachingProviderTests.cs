@@ -5,6 +5,7 @@ using CSRedis;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -63,7 +64,10 @@ namespace BelteLin.Caching.CSRedisCore.Tests
         public async Task SetAllThenGetAll_GivesDefaultForMissingKey()
         {
             _provider.SetAll(new Dictionary<string, int> { [_p + "a"] = 1, [_p + "b"] = 2 }, null, Db);
-            await _provider.SetAllAsync(new Dictionary<string, int> { [_p + "c"] = 3 }, null, Db);
+            _provider.SetAll(new Dictionary<string, int> { [_p + "d"] = 4 }, TimeSpan.FromSeconds(60), Db);
+            await _provider.SetAllAsync(new Dictionary<string, int> { [_p + "c"] = 3 }, TimeSpan.FromSeconds(60), Db);
+            Assert.InRange(Observer.Ttl(_p + "d"), 55, 60);
+            Assert.InRange(Observer.Ttl(_p + "c"), 55, 60);
 
             var all = _provider.GetAll<int>(new[] { _p + "a", _p + "missing", _p + "b" }, Db);
             Assert.Equal(new[] { 1, 0, 2 }, all.Values);
@@ -77,8 +81,13 @@ namespace BelteLin.Caching.CSRedisCore.Tests
         {
             Assert.True(_provider.TrySet(_p + "a", "first", Db));
             Assert.False(_provider.TrySet(_p + "a", "second", Db));
-            Assert.False(await _provider.TrySetAsync(_p + "a", "third", Db));
+            Assert.False(await _provider.TrySetAsync(_p + "a", "third", Db, TimeSpan.FromSeconds(60)));
             Assert.Equal("first", _provider.Get(_p + "a", Db));
+            Assert.Equal(-1, Observer.Ttl(_p + "a"));
+            Assert.True(_provider.TrySet(_p + "t", "timed", Db, TimeSpan.FromSeconds(60)));
+            Assert.True(await _provider.TrySetAsync(_p + "ta", "timed", Db, TimeSpan.FromSeconds(60)));
+            Assert.InRange(Observer.Ttl(_p + "t"), 55, 60);
+            Assert.InRange(Observer.Ttl(_p + "ta"), 55, 60);
         }
 
         [Fact]
@@ -282,10 +291,32 @@ namespace BelteLin.Caching.CSRedisCore.Tests
         }
 
         [Fact]
+        public async Task TryLock_LeavesTheNextHoldersLockWhenItsOwnHasExpired()
+        {
+            var key = _p + "lock";
+            var nextHolds = new TaskCompletionSource<bool>();
+            var nextMayGo = new TaskCompletionSource<bool>();
+            Task<int> next = null;
+            await Task.Run(() => _provider.TryLock(key, TimeSpan.FromSeconds(1), null, null, () =>
+            {
+                Thread.Sleep(1500);
+                next = _provider.TryLockAsync(key, TimeSpan.FromSeconds(30), null, null,
+                    async () => { nextHolds.SetResult(true); return await nextMayGo.Task ? 2 : 0; }, () => { });
+                return nextHolds.Task.Wait(5000);
+            }, () => { }));
+            var refused = 0;
+            _provider.TryLock(key, null, null, null, () => { }, () => refused++);
+            nextMayGo.SetResult(true);
+            Assert.Equal(2, await next);
+            Assert.Equal(1, refused);
+            Assert.False(_provider.Exists(key));
+        }
+
+        [Fact]
         public void Lock_IsNullWhileHeldAndFreedByDispose()
         {
             var name = _p + "lock";
-            var held = _provider.Lock(name, TimeSpan.FromSeconds(1), false);
+            var held = _provider.Lock(name, TimeSpan.FromSeconds(10), false);
             Assert.NotNull(held);
             Assert.Null(_provider.Lock(name, TimeSpan.FromSeconds(1), false));
             held.Dispose();
