@@ -892,7 +892,7 @@ namespace BelteLin.Caching.CSRedisCore
                 throw new ArgumentNullException(nameof(fields));
             }
             var result = new Dictionary<string, string>();
-            var hashGetAll = CSRedisCoreHelper.HMGet(key, dbNum, fields.ToArray());
+            var hashValues = CSRedisCoreHelper.HMGet(key, dbNum, fields.ToArray());
             // HMGET returns values in the same order as the fields sent, so index i pairs
             // fields[i] with its value. A missing field gives a null value. A field listed twice
             // keeps only its first entry.
@@ -900,7 +900,7 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 if (!result.ContainsKey(fields[i]))
                 {
-                    result.Add(fields[i], hashGetAll[i]);
+                    result.Add(fields[i], hashValues[i]);
                 }
             }
             return result;
@@ -920,12 +920,12 @@ namespace BelteLin.Caching.CSRedisCore
                 throw new ArgumentNullException(nameof(fields));
             }
             var dict = new Dictionary<string, string>();
-            var hashGetAll = await CSRedisCoreHelper.HMGetAsync(key, dbNum, fields.ToArray());
+            var hashValues = await CSRedisCoreHelper.HMGetAsync(key, dbNum, fields.ToArray());
             for (int i = 0; i < fields.Count(); i++)
             {
                 if (!dict.ContainsKey(fields[i]))
                 {
-                    dict.Add(fields[i], hashGetAll[i]);
+                    dict.Add(fields[i], hashValues[i]);
                 }
             }
             return dict;
