@@ -837,9 +837,7 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(key));
             }
-            // Each field returned by the library is converted with ToString before it is returned
-            // as a list.
-            return CSRedisCoreHelper.HKeys(key, dbNum).Select(x => x.ToString()).ToList();
+            return CSRedisCoreHelper.HKeys(key, dbNum).ToList();
         }
 
         /// <summary>
@@ -851,7 +849,7 @@ namespace BelteLin.Caching.CSRedisCore
             {
                 throw new ArgumentNullException(nameof(key));
             }
-            return (await CSRedisCoreHelper.HKeysAsync(key, dbNum)).Select(x => x.ToString()).ToList();
+            return (await CSRedisCoreHelper.HKeysAsync(key, dbNum)).ToList();
         }
 
         /// <summary>
